@@ -32,6 +32,11 @@ namespace Installer.InstallTools
         private string _mWebReachRootName;
 
         /// <summary>
+        /// Counts the failed writes, so Setup and AddWebReachRegistryKeys can report their own.
+        /// </summary>
+        private int _mFailedWrites;
+
+        /// <summary>
         /// Null arguments are stored as "", so the guards that compare with string.Empty also catch
         /// unset values.
         /// </summary>
@@ -254,12 +259,16 @@ namespace Installer.InstallTools
             try
             {
                 // CreateSubKey creates the missing path. A string value is stored as REG_SZ.
-                Registry.LocalMachine.CreateSubKey(key).SetValue(name, value);
+                using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(key))
+                {
+                    regKey.SetValue(name, value);
+                }
             }
             catch (Exception ex)
             {
                 //setup logging must be enabled
                 SetupLog.Write(ex.ToString(), true);
+                _mFailedWrites++;
                 return -1;
             }
 
@@ -273,7 +282,10 @@ namespace Installer.InstallTools
         {
             // CreateSubKey creates the key if it is absent. A missing value is ignored because of
             // false.
-            Registry.LocalMachine.CreateSubKey(key).DeleteValue(valueName, false);
+            using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(key))
+            {
+                regKey.DeleteValue(valueName, false);
+            }
         }
 
         /// <summary>
@@ -406,12 +418,16 @@ namespace Installer.InstallTools
             try
             {
                 // An int stored without an explicit kind is written as a DWORD.
-                Registry.LocalMachine.CreateSubKey(key).SetValue(name, value);
+                using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(key))
+                {
+                    regKey.SetValue(name, value);
+                }
             }
             catch (Exception ex)
             {
                 //setup logging must be enabled
                 SetupLog.Write(ex.ToString(), true);
+                _mFailedWrites++;
                 return -1;
             }
 
@@ -520,11 +536,15 @@ namespace Installer.InstallTools
 
             try
             {
-                Registry.LocalMachine.CreateSubKey(key).SetValue(name, value, RegistryValueKind.DWord);
+                using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(key))
+                {
+                    regKey.SetValue(name, value, RegistryValueKind.DWord);
+                }
             }
             catch (Exception ex)
             {
                 GlobalLog.LogError(ex, "AddDWORDToRegistry encountered a problem.");
+                _mFailedWrites++;
                 return -1;
             }
 
@@ -683,12 +703,13 @@ namespace Installer.InstallTools
             {
                 RegistryKey key = Registry.LocalMachine.OpenSubKey(regKey, writable: true);
 
-                // A missing key or missing value makes this line throw. The exception is caught
-                // and its text is returned instead of "".
-                string tmpstr = key.GetValue(regName).ToString();
+                // A missing key makes the next line throw. The exception is caught and its text is
+                // returned instead of "".
+                object existing = key.GetValue(regName);
 
-                // Example: "a;b" plus "c" gives "a;b;c". An empty existing value gives ";c".
-                tmpstr = tmpstr + ";" + appValue;
+                // Example: "a;b" plus "c" gives "a;b;c". An empty existing value gives ";c", and a
+                // missing one is created as "c".
+                string tmpstr = existing == null ? appValue : existing + ";" + appValue;
 
                 key.SetValue(regName, tmpstr);
             }
@@ -710,9 +731,9 @@ namespace Installer.InstallTools
 
                 string tmpstr = key.GetValue(regName).ToString();
 
-                // Removes every occurrence, including inside longer entries, and leaves the
-                // delimiters behind. Example: removing "b" from "a;b;c" gives "a;;c".
-                tmpstr = tmpstr.Replace(removeValue, string.Empty);
+                // Removes every entry equal to removeValue with its delimiter, and leaves longer
+                // entries alone. Example: removing "b" from "a;ab;b;c" gives "a;ab;c".
+                tmpstr = string.Join(";", tmpstr.Split(';').Where(entry => entry != removeValue));
 
                 key.SetValue(regName, tmpstr);
             }
@@ -736,7 +757,7 @@ namespace Installer.InstallTools
             string[] valueNames = sourceKey.GetValueNames();
             foreach (string valueName in valueNames)
             {
-                object objValue = sourceKey.GetValue(valueName);
+                object objValue = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 RegistryValueKind valKind = sourceKey.GetValueKind(valueName);
                 destinationKey.SetValue(valueName, objValue, valKind);
             }
@@ -744,9 +765,11 @@ namespace Installer.InstallTools
             string[] subkeyNames = sourceKey.GetSubKeyNames();
             foreach (string subkeyName in subkeyNames)
             {
-                RegistryKey newSourceKey = sourceKey.OpenSubKey(subkeyName);
-                RegistryKey newDestinationKey = destinationKey.CreateSubKey(subkeyName);
-                RecurseCopyKey(newSourceKey, newDestinationKey);
+                using (RegistryKey newSourceKey = sourceKey.OpenSubKey(subkeyName))
+                using (RegistryKey newDestinationKey = destinationKey.CreateSubKey(subkeyName))
+                {
+                    RecurseCopyKey(newSourceKey, newDestinationKey);
+                }
             }
         }
 
@@ -760,7 +783,7 @@ namespace Installer.InstallTools
             string[] valueNames = sourceKey.GetValueNames();
             foreach (string valueName in valueNames)
             {
-                object objValue = sourceKey.GetValue(valueName);
+                object objValue = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 RegistryValueKind valKind = sourceKey.GetValueKind(valueName);
                 destinationKey.SetValue(valueName, objValue, valKind);
             }
@@ -771,9 +794,11 @@ namespace Installer.InstallTools
                 string[] subkeyNames = sourceKey.GetSubKeyNames();
                 foreach (string subkeyName in subkeyNames)
                 {
-                    RegistryKey newSourceKey = sourceKey.OpenSubKey(subkeyName);
-                    RegistryKey newDestinationKey = destinationKey.CreateSubKey(subkeyName);
-                    CopyRegistryKeyValuesWithRecursion(newSourceKey, newDestinationKey, true);
+                    using (RegistryKey newSourceKey = sourceKey.OpenSubKey(subkeyName))
+                    using (RegistryKey newDestinationKey = destinationKey.CreateSubKey(subkeyName))
+                    {
+                        CopyRegistryKeyValuesWithRecursion(newSourceKey, newDestinationKey, true);
+                    }
                 }
             }
 
@@ -929,7 +954,19 @@ namespace Installer.InstallTools
                     if (subkey != null)
                     {
                         subkey += @"\config\trees";
-                        Directory.Delete(subkey, true);
+                        // A folder that is already gone is skipped. One that cannot be deleted is
+                        // logged like a missing location, and the key is still removed.
+                        if (Directory.Exists(subkey))
+                        {
+                            try
+                            {
+                                Directory.Delete(subkey, true);
+                            }
+                            catch (Exception ex)
+                            {
+                                GlobalLog.LogError(ex, "UninstallRegistry could not delete {0}", subkey);
+                            }
+                        }
                     }
                     else
                     {
@@ -940,8 +977,8 @@ namespace Installer.InstallTools
                 {
                     GlobalLog.LogError("UninstallRegistry could open the regestry key {0}", _mProductRegKey);
                 }
-                // Reached even when Location was missing, so the key is still removed. If the
-                // folder delete throws, control skips to the catch and the key stays.
+                // Reached even when Location was missing or its folder stayed, so the key is still
+                // removed.
                 Registry.LocalMachine.DeleteSubKeyTree(_mProductRegKey);
             }
             catch (Exception ex)
@@ -1014,6 +1051,7 @@ namespace Installer.InstallTools
                 return -1;
             }
 
+            int failedWrites = _mFailedWrites;
             string tmpstr;
             // Client-style setups read their config from the primary's share, so tmpstr becomes
             // "\\primary\share". Every other type uses the local install directory. These are
@@ -1167,9 +1205,9 @@ namespace Installer.InstallTools
             AddToRegistry(ipkey, "TcpTimedWaitDelay", 30);
             AddToRegistry(ipkey, "MaxUserPort", 60000);
 
-            // Individual write failures are logged inside each helper but never change this
-            // result.
-            return 0;
+            // Individual write failures are logged inside each helper, and any of them makes this
+            // result -1.
+            return _mFailedWrites == failedWrites ? 0 : -1;
         }
 
         /// <summary>
@@ -1192,6 +1230,7 @@ namespace Installer.InstallTools
                 return -1;
             }
 
+            int failedWrites = _mFailedWrites;
             string wrkey = AppendToPath(_mProductRegKey, @"WebReach");
             AddToRegistry(wrkey, @"HTTPRefreshInterval", 10);
             AddToRegistry(wrkey, @"XMLRefreshInterval", 3000);
@@ -1200,7 +1239,7 @@ namespace Installer.InstallTools
             AddToRegistry(wrkey, @"VirtualDirectory", _mWebReachRootName);
             AddToRegistry(wrkey, @"SubscriptionObject", @"pmlitem:webreachstore:");
 
-            return 0;
+            return _mFailedWrites == failedWrites ? 0 : -1;
         }
 
         /// <summary>
@@ -1232,9 +1271,8 @@ namespace Installer.InstallTools
 
             try
             {
-                // Opened writable even though it is only read, so callers need write access to the
-                // key.
-                RegistryKey thekey = Registry.LocalMachine.OpenSubKey(fullPath, writable: true);
+                // Opened read-only, so callers without write access to the key can read it too.
+                RegistryKey thekey = Registry.LocalMachine.OpenSubKey(fullPath, writable: false);
                 if ((thekey != null) && (thekey.GetValue(valueName) != null))
                 {
                     retValue = thekey.GetValue(valueName).ToString();
@@ -1306,10 +1344,12 @@ namespace Installer.InstallTools
         {
             try
             {
-                RegistryKey regkey = Registry.LocalMachine.OpenSubKey(key);
-                if (regkey != null)
+                using (RegistryKey regkey = Registry.LocalMachine.OpenSubKey(key))
                 {
-                    return true;
+                    if (regkey != null)
+                    {
+                        return true;
+                    }
                 }
             }
             catch (NullReferenceException)
@@ -1577,10 +1617,12 @@ namespace Installer.InstallTools
         /// <returns>True if registry key exists within the registry view.  False otherwise.</returns>
         public bool CheckRegistryKeyExistenceInView(string key, string registryView)
         {
-            RegistryKey regKey = OpenKeyInView(key, registryView);
-            if (regKey == null)
+            using (RegistryKey regKey = OpenKeyInView(key, registryView))
             {
-                return false;
+                if (regKey == null)
+                {
+                    return false;
+                }
             }
 
             return true;
@@ -1609,11 +1651,13 @@ namespace Installer.InstallTools
         public bool CheckRegistryValueExistenceInView(string regPath, string value, string registryView)
         {
 
-            RegistryKey regKey = OpenKeyInView(regPath, registryView);
-            // A null value name means the key's existence alone decides the result.
-            if (regKey == null || value != null && regKey.GetValue(value) == null)
+            using (RegistryKey regKey = OpenKeyInView(regPath, registryView))
             {
-                return false;
+                // A null value name means the key's existence alone decides the result.
+                if (regKey == null || value != null && regKey.GetValue(value) == null)
+                {
+                    return false;
+                }
             }
 
             return true;
@@ -1654,10 +1698,12 @@ namespace Installer.InstallTools
         public bool CheckRegistryValueNOTExistingInView(string regPath, string value, string registryView)
         {
 
-            RegistryKey regKey = OpenKeyInView(regPath, registryView);
-            if (regKey == null || value != null && regKey.GetValue(value) == null)
+            using (RegistryKey regKey = OpenKeyInView(regPath, registryView))
             {
-                return true;
+                if (regKey == null || value != null && regKey.GetValue(value) == null)
+                {
+                    return true;
+                }
             }
 
             return false;
@@ -2229,10 +2275,12 @@ namespace Installer.InstallTools
 
             try
             {
-                var localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, regView);
-                if (localMachineKey != null)
+                using (var localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, regView))
                 {
-                    regKey = localMachineKey.OpenSubKey(key, false);
+                    if (localMachineKey != null)
+                    {
+                        regKey = localMachineKey.OpenSubKey(key, false);
+                    }
                 }
             }
             catch (Exception ex)

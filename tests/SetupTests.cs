@@ -148,6 +148,11 @@ namespace Installer.InstallTools.Tests
             Assert.False(Directory.Exists(Path.Combine(folder, "config", "trees")));
             Assert.True(Directory.Exists(Path.Combine(folder, "config")));
             Assert.False(KeyExists(key));
+
+            // Installed again, the trees folder is already gone: the key still goes.
+            RunSetup(reg, "Standalone");
+            Assert.Equal(0, reg.UninstallRegistry());
+            Assert.False(KeyExists(key));
         }
 
         [Fact]

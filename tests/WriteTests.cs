@@ -119,7 +119,7 @@ namespace Installer.InstallTools.Tests
             Assert.Equal(string.Empty, _mRegistry.AppendToRegistry(key, "List", "c"));
             Assert.Equal("a;b;c", Value(key, "List"));
             Assert.Equal(string.Empty, _mRegistry.RemoveFromRegKey(key, "List", "b"));
-            Assert.Equal("a;;c", Value(key, "List"));
+            Assert.Equal("a;c", Value(key, "List"));
         }
 
         [Fact]
