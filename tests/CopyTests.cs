@@ -5,7 +5,7 @@ using static Installer.InstallTools.Tests.TestSupport;
 namespace Installer.InstallTools.Tests
 {
     /// <summary>
-    /// Job 12: copying or moving keys.
+    /// Copying or moving keys.
     /// </summary>
     public class CopyTests
     {

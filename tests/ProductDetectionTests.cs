@@ -6,8 +6,7 @@ using static Installer.InstallTools.Tests.TestSupport;
 namespace Installer.InstallTools.Tests
 {
     /// <summary>
-    /// Jobs 6 to 8: finding an installed product, the supported version check and previous
-    /// versions.
+    /// Finding an installed product, the supported version check and previous versions.
     /// </summary>
     public class ProductDetectionTests
     {

@@ -5,7 +5,7 @@ using static Installer.InstallTools.Tests.TestSupport;
 namespace Installer.InstallTools.Tests
 {
     /// <summary>
-    /// Jobs 14 and 15: reading and comparing values, and the registry view checks.
+    /// Reading and comparing values, and the registry view checks.
     /// </summary>
     public class ReadTests
     {

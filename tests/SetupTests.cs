@@ -7,8 +7,8 @@ using static Installer.InstallTools.Tests.TestSupport;
 namespace Installer.InstallTools.Tests
 {
     /// <summary>
-    /// Jobs 1 to 5: Setup, the WebReach keys, reading a product value, the Programs and Features
-    /// name and the uninstall.
+    /// Setup, the WebReach keys, reading a product value, the Programs and Features name and the
+    /// uninstall.
     /// </summary>
     public class SetupTests
     {

@@ -6,7 +6,7 @@ using static Installer.InstallTools.Tests.TestSupport;
 namespace Installer.InstallTools.Tests
 {
     /// <summary>
-    /// Jobs 16 to 19: file and product versions, report server locality and the setup type.
+    /// File and product versions, report server locality and the setup type.
     /// </summary>
     public class WinUtilitiesTests
     {

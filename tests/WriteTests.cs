@@ -6,7 +6,7 @@ using static Installer.InstallTools.Tests.TestSupport;
 namespace Installer.InstallTools.Tests
 {
     /// <summary>
-    /// Jobs 9, 10, 11 and 13: writing values, the language, editing a ';' list and deleting.
+    /// Writing values, the language, editing a ';' list and deleting.
     /// </summary>
     public class WriteTests
     {
