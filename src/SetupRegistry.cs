@@ -1093,7 +1093,7 @@ namespace Installer.InstallTools
             // it is "<install dir>\config".
             AddToRegistry(_mProductRegKey, @"Root2", AppendToPath(tmpstr, @"config"));
             // Stored as a DWORD, because the int overload of AddToRegistry is used.
-            AddToRegistry(_mProductRegKey, @"DiagnosticsPortBase", int.Parse(@"6000"));
+            AddToRegistry(_mProductRegKey, @"DiagnosticsPortBase", 6000);
 
 
             // A service pack of 0 or less writes no ServicePack value and leaves any existing one
@@ -1150,24 +1150,24 @@ namespace Installer.InstallTools
                 AddToRegistry(newNetDbKey, @"InitialCatalog", "ION_Network");
                 // Timeouts are written as DWORDs through the int overload. The system log uses 15,
                 // the others 60.
-                AddToRegistry(newNetDbKey, @"ConnectionTimeout", int.Parse(@"60"));
+                AddToRegistry(newNetDbKey, @"ConnectionTimeout", 60);
                 AddToRegistry(newNetDbKey, @"UserId", "ION");
 
                 string newIONDbKey = AppendToPath(dbkey, "ION_Data");
                 AddToRegistry(newIONDbKey, @"Server", serverName);
                 AddToRegistry(newIONDbKey, @"InitialCatalog", "ION_Data");
-                AddToRegistry(newIONDbKey, @"ConnectionTimeout", int.Parse(@"60"));
+                AddToRegistry(newIONDbKey, @"ConnectionTimeout", 60);
                 AddToRegistry(newIONDbKey, @"UserId", "ION");
 
                 string newSysLogKey = AppendToPath(dbkey, "ION_SystemLog");
                 AddToRegistry(newSysLogKey, @"Server", serverName);
                 AddToRegistry(newSysLogKey, @"InitialCatalog", "ION_SystemLog");
-                AddToRegistry(newSysLogKey, @"ConnectionTimeout", int.Parse(@"15"));
+                AddToRegistry(newSysLogKey, @"ConnectionTimeout", 15);
                 AddToRegistry(newSysLogKey, @"UserId", "ION");
 
                 string newAMDbKey = AppendToPath(dbkey, "ApplicationModules");
                 AddToRegistry(newAMDbKey, @"Server", serverName);
-                AddToRegistry(newAMDbKey, @"ConnectionTimeout", int.Parse(@"60"));
+                AddToRegistry(newAMDbKey, @"ConnectionTimeout", 60);
                 AddToRegistry(newAMDbKey, @"InitialCatalog", "ApplicationModules");
                 AddToRegistry(newAMDbKey, @"UserId", "AMUser");
                 AddToRegistry(newAMDbKey, @"UseMars", "true");
@@ -2062,7 +2062,7 @@ namespace Installer.InstallTools
         public string CheckSetupType()
         {
             string setupType = this.GetProductRegistryValue("", "SetupType");
-            string machineName = this.GetProductRegistryValue(string.Format(@"Databases\{0}", "ION_Network"), "Server");
+            string machineName = this.GetProductRegistryValue(@"Databases\ION_Network", "Server");
             if (String.IsNullOrEmpty(machineName))
             {
                 machineName = this.GetProductRegistryValue("Databases", "NOMServer");
