@@ -1052,29 +1052,27 @@ namespace Installer.InstallTools
             }
 
             int failedWrites = _mFailedWrites;
-            string tmpstr;
-            // Client-style setups read their config from the primary's share, so tmpstr becomes
+            string configRoot;
+            // Client-style setups read their config from the primary's share, so configRoot becomes
             // "\\primary\share". Every other type uses the local install directory. These are
             // substring tests, so "EngClientX" also matches.
             if (setupType.Contains("EngClient") || setupType.Contains("Secondary") || setupType.Contains("RepgenClient"))
             {
                 //then we need the path from the primary system that shares out the config files.
                 //this will be used later
-                tmpstr = AppendToPath(@"\\", primaryMachineName, networkShareName);
+                configRoot = AppendToPath(@"\\", primaryMachineName, networkShareName);
                 //Secondary will use scheduled read
                 AddToRegistry(AppendToPath(_mProductRegKey, @"IONServices"), @"ScheduledReadMode", "Polling");
             }
             else
             {
-                tmpstr = AppendToPath(InstallDirectory);
+                configRoot = AppendToPath(InstallDirectory);
             }
 
 
             //we need to clean up some of the path information so that we don't see
             //silly things during the setup copy process.
             _mInstallDirectory = _mInstallDirectory.TrimEnd(new[] { '\\' });
-
-            string tmp = _mInstallDirectory;
 
             AddToRegistry(_mProductRegKey, @"InstallRoot", sourceDirectory);
             AddToRegistry(_mProductRegKey, @"CompanyFormal", companyFormal);
@@ -1087,11 +1085,11 @@ namespace Installer.InstallTools
             AddToRegistry(_mProductRegKey, @"PatentBody", @"US5828576, US5650936, CA2148076");
             AddToRegistry(_mProductRegKey, @"LicensedUser", registeredUser);
             AddToRegistry(_mProductRegKey, @"LicensedOrganization", registeredCompany);
-            AddToRegistry(_mProductRegKey, @"Location", tmp);
+            AddToRegistry(_mProductRegKey, @"Location", _mInstallDirectory);
             AddToRegistry(_mProductRegKey, @"Root1", AppendToPath(_mInstallDirectory, @"system"));
             // For clients Root2 points at the share, for example "\\PC1\share\config". Otherwise
             // it is "<install dir>\config".
-            AddToRegistry(_mProductRegKey, @"Root2", AppendToPath(tmpstr, @"config"));
+            AddToRegistry(_mProductRegKey, @"Root2", AppendToPath(configRoot, @"config"));
             // Stored as a DWORD, because the int overload of AddToRegistry is used.
             AddToRegistry(_mProductRegKey, @"DiagnosticsPortBase", 6000);
 
