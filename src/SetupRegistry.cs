@@ -950,21 +950,21 @@ namespace Installer.InstallTools
                 RegistryKey productKey = Registry.LocalMachine.OpenSubKey(_mProductRegKey);
                 if (productKey != null)
                 {
-                    string subkey = (string)productKey.GetValue("Location", null);
-                    if (subkey != null)
+                    string folder = (string)productKey.GetValue("Location", null);
+                    if (folder != null)
                     {
-                        subkey += @"\config\trees";
+                        folder += @"\config\trees";
                         // A folder that is already gone is skipped. One that cannot be deleted is
                         // logged like a missing location, and the key is still removed.
-                        if (Directory.Exists(subkey))
+                        if (Directory.Exists(folder))
                         {
                             try
                             {
-                                Directory.Delete(subkey, true);
+                                Directory.Delete(folder, true);
                             }
                             catch (Exception ex)
                             {
-                                GlobalLog.LogError(ex, "UninstallRegistry could not delete {0}", subkey);
+                                GlobalLog.LogError(ex, "UninstallRegistry could not delete {0}", folder);
                             }
                         }
                     }
