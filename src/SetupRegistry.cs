@@ -2010,7 +2010,7 @@ namespace Installer.InstallTools
         public bool CheckForValidExistingProduct(string supProdVersions, string supSvcPacks, string detectedVersion, string detectedSvcPack)
         {
             if (string.IsNullOrEmpty(supProdVersions) || string.IsNullOrEmpty(supSvcPacks)
-                || string.IsNullOrEmpty(supSvcPacks) || string.IsNullOrEmpty(detectedVersion) || string.IsNullOrEmpty(detectedSvcPack))
+                || string.IsNullOrEmpty(detectedVersion) || string.IsNullOrEmpty(detectedSvcPack))
             {
                 return false;
             }
