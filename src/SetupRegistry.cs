@@ -801,9 +801,6 @@ namespace Installer.InstallTools
                     }
                 }
             }
-
-            return;
-
         }
 
         /// <summary>
@@ -1401,14 +1398,12 @@ namespace Installer.InstallTools
         /// <returns></returns>
         private static object GetRegistryValueAsObject(string regPath, string keyValue)
         {
-            object registryValue = null;
             RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(regPath);
             if (registryKey == null)
             {
-                registryValue = string.Empty;
-                return registryValue;
+                return string.Empty;
             }
-            registryValue = registryKey.GetValue(keyValue);
+            object registryValue = registryKey.GetValue(keyValue);
             if (registryValue == null)
             {
                 registryValue = string.Empty;
@@ -1682,7 +1677,7 @@ namespace Installer.InstallTools
                 return false;
             }
 
-            return regPaths.Where((t, i) => CheckRegistryValueExistenceInView(t, values[i], registryView)).Any();
+            return regPaths.Where((regPath, i) => CheckRegistryValueExistenceInView(regPath, values[i], registryView)).Any();
         }
 
         /// <summary>
@@ -2236,15 +2231,15 @@ namespace Installer.InstallTools
         {
             string fullpath = "";
 
-            foreach (var t in pathStrings)
+            foreach (var piece in pathStrings)
             {
-                if (t.EndsWith(@"\"))
+                if (piece.EndsWith(@"\"))
                 {
-                    fullpath = fullpath + t;
+                    fullpath = fullpath + piece;
                 }
                 else
                 {
-                    fullpath = fullpath + t + @"\";
+                    fullpath = fullpath + piece + @"\";
                 }
             }
 
