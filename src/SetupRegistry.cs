@@ -665,10 +665,10 @@ namespace Installer.InstallTools
                     return AddDWORDToRegistry(key, name, value);
                 }
                 else
+                {
                     // SetValue always overwrites existing values if found.
                     // We only want to create the value if it does not already
                     // exist.
-                {
                     // GetValue returns null only when the value is absent, so existing values,
                     // including 0, are kept.
                     if (regPath.GetValue(name) == null)
